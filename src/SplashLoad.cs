@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class SplashLoad : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () {
+		// Loads the scene with build index 1 as soon as this starts.
+		Application.LoadLevel(1);
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		
+	}
+}
