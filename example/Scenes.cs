@@ -25,10 +25,11 @@ public static class Scenes {
 		}
 	}
 
-	/// <summary>Loads a scene by name, or build index 0 for null.</summary>
+	/// <summary>Loads a scene by name, or build index 0 for null, and runs its first frame.</summary>
 	public static void Load (string scene) {
 		Host.quit = false;
 		if (scene == null) Host.Load(0); else Host.Load(scene);
+		Host.Frame();
 	}
 
 	/// <summary>Runs one command; only look returns text.</summary>

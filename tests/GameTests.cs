@@ -13,6 +13,8 @@ public class GameTests {
 	static Game game { get { return (Game)Object.FindObjectsOfType(typeof(Game))[0]; } }
 	static Transform player { get { return Game.player.transform; } }
 
+	public GameTests () { PlayerPrefs.DeleteAll(); }
+
 	/// <summary>Runs commands of the start and returns what they printed.</summary>
 	static string Do (params string[] commands) {
 		TextWriter was = Console.Out;
@@ -27,7 +29,6 @@ public class GameTests {
 	}
 
 	static void Menu (int level = 1, int points = 0) {
-		PlayerPrefs.DeleteAll();
 		PlayerPrefs.SetInt("level", level);
 		PlayerPrefs.SetInt("points", points);
 		UnityEngine.Random.seed = 7;
@@ -323,7 +324,6 @@ public class GameTests {
 
 	[Fact]
 	public void ProgressAndVolumeAreKeptBetweenRuns () {
-		PlayerPrefs.DeleteAll();
 		PlayerPrefs.SetInt("level", 4);
 		PlayerPrefs.SetInt("points", 99);
 		PlayerPrefs.Save();

@@ -35,7 +35,6 @@ namespace UnityEngine {
 			Physics.Reset();
 			Input.axes.Clear();
 			Input.held = Input.wasHeld = false;
-			Application.loadedLevel = index;
 			Application.loadedLevelName = names[index];
 			builders[index]();
 			foreach (MonoBehaviour b in Behaviours(null)) Wake(b);
@@ -165,7 +164,6 @@ namespace UnityEngine {
 	}
 
 	public static class Application {
-		public static int loadedLevel;
 		public static string loadedLevelName;
 		public static bool isEditor { get { return false; } }
 		public static bool genuineCheckAvailable { get { return true; } }

@@ -10,12 +10,14 @@ namespace UnityEngine {
 		public Vector3 size = new Vector3(1, 1, 1);
 		public bool isTrigger;
 		internal Rigidbody body;
+		internal Vector3 min, max;
 
 		internal void Bounds (out Vector3 min, out Vector3 max) {
 			Vector3 c = transform.position + transform.rotation * center;
 			min = c - size / 2;
 			max = c + size / 2;
 		}
+		internal void Cache () { Bounds(out min, out max); }
 		internal bool Holds (Vector3 p) {
 			Vector3 min, max;
 			Bounds(out min, out max);
@@ -85,10 +87,7 @@ namespace UnityEngine {
 
 		// The overlap of two boxes along each axis; all positive means they overlap.
 		static Vector3 Overlap (Collider a, Collider b) {
-			Vector3 amin, amax, bmin, bmax;
-			a.Bounds(out amin, out amax);
-			b.Bounds(out bmin, out bmax);
-			return new Vector3(Math.Min(amax.x, bmax.x) - Math.Max(amin.x, bmin.x), Math.Min(amax.y, bmax.y) - Math.Max(amin.y, bmin.y), Math.Min(amax.z, bmax.z) - Math.Max(amin.z, bmin.z));
+			return new Vector3(Math.Min(a.max.x, b.max.x) - Math.Max(a.min.x, b.min.x), Math.Min(a.max.y, b.max.y) - Math.Max(a.min.y, b.min.y), Math.Min(a.max.z, b.max.z) - Math.Max(a.min.z, b.min.z));
 		}
 		static bool Inside (Vector3 o, float margin) { return o.x > margin && o.y > margin && o.z > margin; }
 
@@ -98,13 +97,16 @@ namespace UnityEngine {
 		/// </summary>
 		internal static void Step () {
 			List<Collider> all = Colliders();
+			foreach (Collider c in all) c.Cache();
 			HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 			foreach (Object o in Object.FindObjectsOfType(typeof(Rigidbody))) {
 				Rigidbody rb = (Rigidbody)o;
 				rb.velocity.y -= 9.81f * Time.deltaTime;
 				rb.transform.position += rb.velocity * Time.deltaTime;
-				foreach (Collider a in all) {
-					if (a.body != rb || a.isTrigger) continue;
+				List<Collider> own = all.FindAll(c => c.body == rb);
+				own.ForEach(c => c.Cache());
+				foreach (Collider a in own) {
+					if (a.isTrigger) continue;
 					foreach (Collider b in all) {
 						if (b.body == rb || b.isTrigger) continue;
 						Vector3 lap = Overlap(a, b);
@@ -115,13 +117,12 @@ namespace UnityEngine {
 							Host.Send(b.gameObject, "OnCollisionEnter", new Collision());
 						}
 						if (!Inside(lap, 0)) continue;
-						Vector3 amin, amax, bmin, bmax, push;
-						a.Bounds(out amin, out amax);
-						b.Bounds(out bmin, out bmax);
-						if (lap.x <= lap.y && lap.x <= lap.z) push = new Vector3(amin.x + amax.x < bmin.x + bmax.x ? -lap.x : lap.x, 0, 0);
-						else if (lap.y <= lap.z) push = new Vector3(0, amin.y + amax.y < bmin.y + bmax.y ? -lap.y : lap.y, 0);
-						else push = new Vector3(0, 0, amin.z + amax.z < bmin.z + bmax.z ? -lap.z : lap.z);
+						Vector3 push, side = a.min + a.max - b.min - b.max;
+						if (lap.x <= lap.y && lap.x <= lap.z) push = new Vector3(side.x < 0 ? -lap.x : lap.x, 0, 0);
+						else if (lap.y <= lap.z) push = new Vector3(0, side.y < 0 ? -lap.y : lap.y, 0);
+						else push = new Vector3(0, 0, side.z < 0 ? -lap.z : lap.z);
 						rb.transform.position += push;
+						own.ForEach(c => c.Cache());
 						if (push.y > 0 && rb.velocity.y < 0) rb.velocity.y = 0;
 					}
 				}
@@ -203,7 +204,7 @@ namespace UnityEngine {
 	public class AudioSource : Behaviour {
 		public AudioClip clip;
 		public float pitch = 1;
-		public bool playing;
+		internal bool playing;
 		public AudioClip lastOneShot;
 		public bool isPlaying { get { return playing && gameObject.activeInHierarchy; } }
 		public void Play () { playing = true; }
