@@ -16,8 +16,6 @@ public class gameData : MonoBehaviour {
 		level = PlayerPrefs.GetInt("level", 1);
 		points = PlayerPrefs.GetInt("points", 0);
 		setVol = PlayerPrefs.GetFloat("volume", 1f);
-		showsettings = false;
-		showinfo = false;
 	}
 	
 	public static void savePrefs () {

@@ -113,11 +113,6 @@ namespace UnityEngine {
 		public Animation animation { get { return GetComponent<Animation>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
-
-		/// <summary>The first active object of the scene with that name.</summary>
-		public static GameObject Find (string name) {
-			return Host.objects.Find(g => g.name == name && g.activeInHierarchy && !g.destroyed);
-		}
 	}
 
 	public class Component : Object {
