@@ -36,14 +36,14 @@ public class GameTests {
 		Do("wait 0.1");
 	}
 
-	static void Play (int level = 1) {
-		Menu(level);
+	static void Play (int level = 1, int points = 0) {
+		Menu(level, points);
 		Do("key Return", "wait 3.5");
 	}
 
 	/// <summary>Open floor away from the maze, the player in its middle facing +z, or -z when turned.</summary>
-	static void Arena (bool turned = false) {
-		Play();
+	static void Arena (bool turned = false, int points = 0) {
+		Play(1, points);
 		for (int x = -2; x <= 2; x++) {
 			for (int z = -3; z <= 4; z++) Object.Instantiate(game.mazeGen.s0, new Vector3(-30 + 3 * x, 0, 3 * z), Quaternion.identity);
 		}
@@ -235,22 +235,22 @@ public class GameTests {
 
 	[Fact]
 	public void ABottleHealsAndAtZeroHealthCoinsDropTheRunsCoinsAreLostAndTheMenuReturns () {
-		Arena();
+		Arena(false, 5);
 		Player.health = 0.5f;
 		Put(game.mazeGen.bottle, 0);
 		Do("wait 0.1");
 		Assert.Equal(0.99f, Player.health);
 		Put(game.mazeGen.chest, 0);
 		Do("wait 3");
-		Assert.NotEqual("0", game.CountText.text);
+		Assert.Matches("^[89]$", game.CountText.text);
 		Player.health = 0;
 		string log = Do("wait 1");
 		Assert.Matches("DROP:[34]", log);
-		Assert.Equal("0", game.CountText.text);
+		Assert.Equal("5", game.CountText.text);
 		Assert.All(Object.FindObjectsOfType(typeof(DropObj)), c => Assert.True(((DropObj)c).audio.isPlaying));
 		Do("wait 3.1");
 		Assert.False(Game.ingame);
-		Assert.Equal(0, gameData.points);
+		Assert.Equal(5, gameData.points);
 	}
 
 	[Fact]
@@ -276,14 +276,17 @@ public class GameTests {
 		Assert.Equal("nokey", ((Alert)Object.FindObjectsOfType(typeof(Alert))[0]).GetComponent<GUITexture>().texture.name);
 		Assert.True(player.position.z < exit.position.z);
 		player.position = Game.key.transform.position;
-		Do("wait 0.1");
+		Object.Instantiate(game.mazeGen.chest, player.position, Quaternion.identity);
+		Do("wait 3");
+		int coins = int.Parse(game.CountText.text);
 		player.position = exit.position + new Vector3(0, 0, -3);
 		log = Do("wait 3");
 		Assert.Contains("EXIT LEVEL", log);
 		Assert.Contains("won", Do("look"));
 		Assert.False(Game.ingame);
 		Assert.Equal(2, PlayerPrefs.GetInt("level", 0));
-		Assert.Equal(7, PlayerPrefs.GetInt("points", 0));
+		Assert.Equal(coins + 7, PlayerPrefs.GetInt("points", 0));
+		Assert.InRange(coins, 3, 4);
 	}
 
 	[Fact]
