@@ -12,15 +12,13 @@ namespace UnityEngine {
 		internal Rigidbody body;
 		internal Vector3 min, max;
 
-		internal void Bounds (out Vector3 min, out Vector3 max) {
+		/// <summary>Works out the box's corners in the world now.</summary>
+		internal void Cache () {
 			Vector3 c = transform.position + transform.rotation * center;
 			min = c - size / 2;
 			max = c + size / 2;
 		}
-		internal void Cache () { Bounds(out min, out max); }
 		internal bool Holds (Vector3 p) {
-			Vector3 min, max;
-			Bounds(out min, out max);
 			return p.x > min.x && p.x < max.x && p.y > min.y && p.y < max.y && p.z > min.z && p.z < max.z;
 		}
 	}
@@ -52,9 +50,9 @@ namespace UnityEngine {
 		static bool Cast (Vector3 o, Vector3 d, float maxDistance, out RaycastHit hit) {
 			hit = new RaycastHit { distance = maxDistance };
 			foreach (Collider c in Colliders()) {
+				c.Cache();
 				if (c.isTrigger || c.Holds(o)) continue;
-				Vector3 min, max;
-				c.Bounds(out min, out max);
+				Vector3 min = c.min, max = c.max;
 				float near = 0, far = hit.distance;
 				for (int i = 0; i < 3 && near <= far; i++) {
 					float oi = i == 0 ? o.x : i == 1 ? o.y : o.z, di = i == 0 ? d.x : i == 1 ? d.y : d.z;
