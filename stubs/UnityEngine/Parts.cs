@@ -49,19 +49,16 @@ namespace UnityEngine {
 		// Hits solid colliders only, and skips one that holds the start point.
 		static bool Cast (Vector3 o, Vector3 d, float maxDistance, out RaycastHit hit) {
 			hit = new RaycastHit { distance = maxDistance };
-			foreach (Collider c in Colliders()) {
+			foreach (Collider c in Object.FindObjectsOfType(typeof(Collider))) {
 				c.Cache();
 				if (c.isTrigger || c.Holds(o)) continue;
-				Vector3 min = c.min, max = c.max;
 				float near = 0, far = hit.distance;
 				for (int i = 0; i < 3 && near <= far; i++) {
-					float oi = i == 0 ? o.x : i == 1 ? o.y : o.z, di = i == 0 ? d.x : i == 1 ? d.y : d.z;
-					float lo = i == 0 ? min.x : i == 1 ? min.y : min.z, hi = i == 0 ? max.x : i == 1 ? max.y : max.z;
-					if (Math.Abs(di) < 1e-7f) {
-						if (oi < lo || oi > hi) far = -1;
+					if (Math.Abs(d[i]) < 1e-7f) {
+						if (o[i] < c.min[i] || o[i] > c.max[i]) far = -1;
 						continue;
 					}
-					float t1 = (lo - oi) / di, t2 = (hi - oi) / di;
+					float t1 = (c.min[i] - o[i]) / d[i], t2 = (c.max[i] - o[i]) / d[i];
 					near = Math.Max(near, Math.Min(t1, t2));
 					far = Math.Min(far, Math.Max(t1, t2));
 				}
