@@ -31,6 +31,11 @@ public class TinyXmlReader
 		if (idx == -1) return false;
 
 		idx++;
+		// A comment is skipped whole, so tags inside it are not read.
+		if (string.CompareOrdinal (xmlString, idx, "!--", 0, 3) == 0) {
+			idx = xmlString.IndexOf ("-->", idx);
+			return Read ();
+		}
 		int iClose = IndexOf ('>', idx);
 		int iSpace = IndexOf (' ', idx);
 		// The tag name ends at the first space or '>', whichever comes first. Attributes are
@@ -41,18 +46,21 @@ public class TinyXmlReader
 		tagName = xmlString.Substring (idx, iSpace-idx);
 		// The next Read starts after this tag, so nested tags are visited in turn.
 		idx = iClose;
+		// A declaration has no content or closing tag, so the next tag is read instead.
+		if (tagName.StartsWith ("?") || tagName.StartsWith ("!")) return Read ();
 		if (tagName.StartsWith ("/")) {
 			isOpeningTag = false;
 			tagName = tagName.Remove (0, 1);
 		} else {
 			isOpeningTag = true;
+			tagName = tagName.TrimEnd ('/');
 		}
 		
 		if (isOpeningTag) {
-			int iEndTag = xmlString.IndexOf ("</"+tagName, idx);
+			int iEndTag = (xmlString[idx-1] == '/') ? idx+1 : xmlString.IndexOf ("</"+tagName+">", idx);
 			if (iEndTag == -1) return false;
-			// Content is everything up to the matching close tag, nested markup included. For
-			// closing tags the previous content is kept.
+			// Content is everything up to the matching close tag, nested markup included, and
+			// empty for a self-closing tag. For closing tags the previous content is kept.
 			content = xmlString.Substring (idx+1, iEndTag-idx-1);
 			content = content.Trim ();
 		}

@@ -377,7 +377,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void TinyXmlReaderReadsNestedTagsAndStopsAtAnUnclosedOne () {
+	public void TinyXmlReaderReadsNestedTagsSkipsDeclarationsAndCommentsAndStopsAtAnUnclosedOne () {
 		TinyXmlReader reader = new TinyXmlReader("<a x=\"1\"><b> hi </b></a>");
 		Assert.True(reader.Read());
 		Assert.Equal("a", reader.tagName);
@@ -390,5 +390,16 @@ public class GameTests {
 		TinyXmlReader unclosed = new TinyXmlReader("<a><b>x</a>");
 		Assert.True(unclosed.Read());
 		Assert.False(unclosed.Read());
+		TinyXmlReader doc = new TinyXmlReader("<?xml version=\"1.0\"?><!-- <c>no</c> --><a><br/><c /><c><cd>yes</cd></c></a>");
+		Assert.True(doc.Read());
+		Assert.Equal("a", doc.tagName);
+		Assert.True(doc.Read());
+		Assert.Equal("br", doc.tagName);
+		Assert.True(doc.Read());
+		Assert.Equal("", doc.content);
+		Assert.True(doc.Read());
+		Assert.Equal("<cd>yes</cd>", doc.content);
+		Assert.True(doc.Read());
+		Assert.Equal("yes", doc.content);
 	}
 }
