@@ -58,6 +58,8 @@ public class TinyXmlReader
 		
 		if (isOpeningTag) {
 			int iEndTag = (xmlString[idx-1] == '/') ? idx+1 : xmlString.IndexOf ("</"+tagName+">", idx);
+			// A close tag with a space before '>' is found by its name alone.
+			if (iEndTag == -1) iEndTag = xmlString.IndexOf ("</"+tagName, idx);
 			if (iEndTag == -1) return false;
 			// Content is everything up to the matching close tag, nested markup included, and
 			// empty for a self-closing tag. For closing tags the previous content is kept.
