@@ -80,12 +80,12 @@ public class MazeGenerator : MonoBehaviour {
 
         // If _blanks is empty, Random.Range returns 0 and the indexing throws, so the map must
         // leave some floor outside the start and exit areas.
-        int whereDoesTheGoblinGo = Random.Range(0, _blanks.Count);
-        GameObject put = Instantiate(key, new Vector3(_blanks[whereDoesTheGoblinGo].x * blockSize, 0.5f, _blanks[whereDoesTheGoblinGo].y * blockSize), Quaternion.identity) as GameObject;
+        int blankIndex = Random.Range(0, _blanks.Count);
+        GameObject put = Instantiate(key, new Vector3(_blanks[blankIndex].x * blockSize, 0.5f, _blanks[blankIndex].y * blockSize), Quaternion.identity) as GameObject;
         put.name = "key";
         put.transform.parent = parentObj.transform;
         Game.key = put;//Assign variable for game to use
-        _blanks.RemoveAt(whereDoesTheGoblinGo);
+        _blanks.RemoveAt(blankIndex);
         Debug.Log("Blanks before monsters: " + _blanks.Count);
 
         if (xs > 6)//Only spawn monsters and items on bigger maps.
@@ -150,21 +150,21 @@ public class MazeGenerator : MonoBehaviour {
         // tile, so the loop always ends.
         while (_blanks.Count > ys) //Add other items.
         {
-            whereDoesTheGoblinGo = Random.Range(0, _blanks.Count);
-            int x = (int)_blanks[whereDoesTheGoblinGo].x;
-            int y = (int)_blanks[whereDoesTheGoblinGo].y;
+            blankIndex = Random.Range(0, _blanks.Count);
+            int x = (int)_blanks[blankIndex].x;
+            int y = (int)_blanks[blankIndex].y;
             // Items are not placed next to a door, so they do not block passage.
             if (mazedata[x + 1, y] != 2 && mazedata[x - 1, y] != 2 && mazedata[x, y + 1] != 3 && mazedata[x, y - 1] != 3)
             {
                 // On short maps (ys < 9) every item is a chest. Otherwise 90% are chests.
                 if (Random.value > 0.1f || ys < 9)
                 {
-                    GameObject decorfab = Instantiate(chest, new Vector3(_blanks[whereDoesTheGoblinGo].x * blockSize, 0, _blanks[whereDoesTheGoblinGo].y * blockSize), Quaternion.Euler(0, Random.Range(0f, 360f), 0)) as GameObject;
+                    GameObject decorfab = Instantiate(chest, new Vector3(_blanks[blankIndex].x * blockSize, 0, _blanks[blankIndex].y * blockSize), Quaternion.Euler(0, Random.Range(0f, 360f), 0)) as GameObject;
                     decorfab.name = "chest";
                     decorfab.transform.parent = parentObj.transform;
                 }
                 else {
-                    GameObject decorfab = Instantiate(bottle, new Vector3(_blanks[whereDoesTheGoblinGo].x * blockSize, 0, _blanks[whereDoesTheGoblinGo].y * blockSize), Quaternion.identity) as GameObject;
+                    GameObject decorfab = Instantiate(bottle, new Vector3(_blanks[blankIndex].x * blockSize, 0, _blanks[blankIndex].y * blockSize), Quaternion.identity) as GameObject;
                     decorfab.name = "bottle";
                     decorfab.transform.parent = parentObj.transform;
                 }
