@@ -32,7 +32,7 @@ public class MazeGenerator : MonoBehaviour {
 		
 
 		// Tile codes: 0 floor, 2 and 3 doors, 9 exit, 11 corner, 12 wall along Y, 13 wall along X.
-		// Values above 10 count as walls in rd. -1 is used later to reserve floor around monsters.
+		// Values above 10 count as walls in divide. -1 is used later to reserve floor around monsters.
 		mazedata[0,0] = 11;
 		mazedata[0,ys-1] = 11;
 		mazedata[xs-1,0] = 11;
@@ -51,7 +51,7 @@ public class MazeGenerator : MonoBehaviour {
 		int entryLoc = Random.Range(1,xs-1);
 		mazedata[entryLoc,ys-1] = 9;
 		// Division runs before buildit, because buildit reads the final grid.
-		rd (1,1,xs-2,ys-2,3);
+		divide (1,1,xs-2,ys-2,3);
 
 		buildit(xs,ys);
 		// The player starts on cell (1,1), so the 3x3 start corner is kept free of objects below.
@@ -221,7 +221,7 @@ public class MazeGenerator : MonoBehaviour {
 	}
 
 	//	xo = x start. yo = y start. xe = x end. ye = y end. re = reattemtps allowed.
-	void rd (int xo,int yo,int xe,int ye,int re=3){
+	void divide (int xo,int yo,int xe,int ye,int re=3){
 		//If w>h split x, else split y.
 		int w = xe-xo;
 		int h = ye-yo;
@@ -248,10 +248,10 @@ public class MazeGenerator : MonoBehaviour {
 					// connected. A second door can land on the same cell.
 					mazedata [x, Random.Range (yo, ye + 1)] = 2;
 					if(w>9){mazedata [x, Random.Range (yo, ye + 1)] = 2;Debug.Log("2DoorX");}//add second door when room is big.
-					rd (xo, yo, x - 1, ye, 3);
-					rd (x + 1, yo, xe, ye, 3);
+					divide (xo, yo, x - 1, ye, 3);
+					divide (x + 1, yo, xe, ye, 3);
 				} else if (re > 0) {
-					rd (xo, yo, xe, ye, re - 1);
+					divide (xo, yo, xe, ye, re - 1);
 				}
 			} else {
 				split = true;
@@ -274,10 +274,10 @@ public class MazeGenerator : MonoBehaviour {
 					}
 					mazedata [Random.Range (xo, xe + 1), y] = 3;
 					if(h>9){mazedata [Random.Range (xo,xe + 1), y] = 3;Debug.Log("2DoorY");}
-					rd (xo, yo, xe, y - 1, 3);
-					rd (xo, y + 1, xe, ye, 3);
+					divide (xo, yo, xe, y - 1, 3);
+					divide (xo, y + 1, xe, ye, 3);
 				} else if (re > 0) {
-					rd (xo, yo, xe, ye, re - 1);
+					divide (xo, yo, xe, ye, re - 1);
 				}
 			}
 		}
