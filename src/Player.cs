@@ -283,7 +283,7 @@ public class Player : MonoBehaviour
 			while(dropit>0)
 			{
 				Vector3 where=new Vector3(other.gameObject.transform.position.x+Random.Range(-0.4f,0.4f), 0, other.gameObject.transform.position.z);
-				GameObject drop = Instantiate(collectables[0], where, Quaternion.identity) as GameObject;
+				Instantiate(collectables[0], where, Quaternion.identity);
 				dropit--;
 				coins++;
 			}
