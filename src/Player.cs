@@ -28,7 +28,7 @@ public class Player : MonoBehaviour
 	public GameObject[] collectables;
 
 	private bool dead=false;
-	private bool playd=false;
+	private bool deathPlayed=false;
 	
 	public static float health = 0.99f;
 	private float shock=0;
@@ -177,7 +177,7 @@ public class Player : MonoBehaviour
 					animation.CrossFade(animName, 0.5f); audio.Stop(); nextAnimState=0;
 					}
 				}
-			} else if(!playd) {
+			} else if(!deathPlayed) {
 				Debug.Log("DROP:"+coins);
 				while(coins>0)
 				{
@@ -192,7 +192,7 @@ public class Player : MonoBehaviour
 				audio.Stop();
 				nextAnimState=0;
 				audio.PlayOneShot(dieSound);
-				playd=true;
+				deathPlayed=true;
 			}
 			
 			if(camMove)
