@@ -343,15 +343,15 @@ public class Player : MonoBehaviour
 	/// </summary>
 	void LightFlicker()
 	{
-		float iter = 0f;
+		float sum = 0f;
 		for ( int i = 1; i < smoothing.Length; ++i )
 		{
 			smoothing[i - 1] = smoothing[i];		
-			iter += smoothing[i - 1];		
+			sum += smoothing[i - 1];		
 		}
 		smoothing[smoothing.Length - 1] = Random.value + 0.2f;
-		iter += smoothing[smoothing.Length - 1];
+		sum += smoothing[smoothing.Length - 1];
 
-		touchlight.intensity = iter / smoothing.Length + 0.2f;	
+		touchlight.intensity = sum / smoothing.Length + 0.2f;	
 	}
 }
