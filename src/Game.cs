@@ -156,8 +156,8 @@ public class Game : MonoBehaviour {
 			// Vector3.Angle is unsigned (0–180). The sign of the cross product's y tells which
 			// side the target is on.
 			float angle = Vector3.Angle(target, player.transform.forward);
-			float xPos = Vector3.Cross( player.transform.forward, target ).y;
-			if (xPos < 0) {
+			float side = Vector3.Cross( player.transform.forward, target ).y;
+			if (side < 0) {
 				angle *= -1;
 			}
 
